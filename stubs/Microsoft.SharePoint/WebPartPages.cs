@@ -15,12 +15,16 @@ namespace Microsoft.SharePoint.WebPartPages
 
         /// <summary>
         /// Mono's WebPart can't render itself: the part renders plainly, in the cell that the uploader's
-        /// targets name.
+        /// targets name, with the child controls that it holds.
         /// </summary>
         protected override void Render(HtmlTextWriter writer)
         {
             writer.Write("<div id=\"MSOZoneCell_WebPart{0}\"><h3>{1}</h3>", Qualifier, HttpUtility.HtmlEncode(Title));
-            RenderChildren(writer);
+            foreach (Control control in Controls)
+            {
+                control.RenderControl(writer);
+            }
+
             writer.Write("</div>");
         }
 

@@ -4,12 +4,37 @@ using Microsoft.SharePoint;
 using Microsoft.SharePoint.WebPartPages;
 using System.Web.UI;
 using System.Web.UI.WebControls.WebParts;
+using SOLMERA.DragNDropUpload.Extensibility;
 
 
 namespace SOLMERA.DragNDropUpload.Utils
 {
     public static class WebPartsAnalizer
     {
+        private const string DocumentManagementAssembly = "Microsoft.Office.DocumentManagement";
+
+        /// <summary>
+        /// The adapter for SharePoint Server's document set parts, by name: it is registered only where
+        /// SharePoint Server's document management assembly is loaded, so this assembly references neither.
+        /// </summary>
+        private const string DocumentSetContentsAdapter =
+            "SOLMERA.DragNDropUpload.SP2010.DocumentSetsIntegration.DocumentSetContentsWebPartAdapter, SOLMERA.DragNDropUpload.SP2010.DocumentSetsIntegration";
+
+        static WebPartsAnalizer()
+        {
+            WebPartsAdaptersManager.OnAdaptersInitCallback += RegisterAdapters;
+        }
+
+        private static void RegisterAdapters()
+        {
+            WebPartsAdaptersManager.InitAdapters(new ListViewWebPartsAdapter(), new XsltListViewWebPartAdapter());
+
+            if (AssebliesDetector.IsLoadedAny(DocumentManagementAssembly))
+            {
+                WebPartsAdaptersManager.InitAdaptersDynamically(DocumentSetContentsAdapter);
+            }
+        }
+
         public static List<UploadTargetData> GetUploadTargets(Page page)
         {
             var user = SPContext.Current.Web.CurrentUser;
@@ -24,41 +49,10 @@ namespace SOLMERA.DragNDropUpload.Utils
             var targets = new List<UploadTargetData>();
             foreach (var item in manager.WebParts)
             {
-                if (item is ListViewWebPart)
+                var target = WebPartsAdaptersManager.GetTargetData(item);
+                if (target != null)
                 {
-                    var lvwp = item as ListViewWebPart;
-                    if (lvwp.ChromeState == PartChromeState.Normal)
-                    {
-                        WebGuard web = lvwp.WebId == Guid.Empty
-                                           ? WebGuard.GetCurrent()
-                                           : WebGuard.OpenWebOfCurrentSite(lvwp.WebId);
-
-                        using (web)
-                        {
-                            if (web.IsDocumentLibrary(lvwp.ListName) && web.CurrentUserCanUploadFilesInto(lvwp.ListName))
-                            {
-                                targets.Add(GetTargetData(lvwp));
-                            }
-                        }
-                    }
-                }
-                else if (item is XsltListViewWebPart)
-                {
-                    var xslt = item as XsltListViewWebPart;
-                    if (xslt.ChromeState == PartChromeState.Normal)
-                    {
-                        WebGuard web = xslt.WebId == Guid.Empty
-                                           ? WebGuard.GetCurrent()
-                                           : WebGuard.OpenWebOfCurrentSite(xslt.WebId);
-
-                        using (web)
-                        {
-                            if (web.IsDocumentLibrary(xslt.ListName) && web.CurrentUserCanUploadFilesInto(xslt.ListName))
-                            {
-                                targets.Add(GetTargetData(xslt));
-                            }
-                        }
-                    }
+                    targets.Add(target);
                 }
             }
 
