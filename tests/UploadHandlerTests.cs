@@ -12,7 +12,6 @@ namespace SOLMERA.DragNDropUpload.Tests
 {
     public class UploadHandlerTests
     {
-        private const string Site = "d8067951-03af-4f32-949a-95453702ec36";
         private const string RootWeb = "siteId=d8067951-03af-4f32-949a-95453702ec36&webId=6e9783f5-30bc-4682-b530-19015cb2bf2b";
         private const string SharedDocuments = RootWeb + "&listId=3ef88dbf-ba93-4732-8e6c-5a13baa52d57";
 
