@@ -18,12 +18,13 @@ namespace SOLMERA.DragNDropUpload.Tests
         [Fact]
         public void PostSavesTheFileIntoTheLibraryAndRepliesOk()
         {
-            var path = LibraryFile("Shared Documents/report.txt");
+            var path = LibraryFile("Shared Documents/O'Brien.txt");
             File.Delete(path);
 
-            var reply = Post("POST", SharedDocuments + "&fileName=report.txt", "quarterly");
+            var reply = Post("POST", SharedDocuments + "&fileName=O'Brien.txt", "quarterly");
 
             Assert.Contains("\"result\":\"ok\"", reply);
+            Assert.DoesNotContain(@"\'", reply);
             Assert.Equal("quarterly", File.ReadAllText(path));
         }
 
@@ -41,13 +42,14 @@ namespace SOLMERA.DragNDropUpload.Tests
         }
 
         [Fact]
-        public void PostOfAnExistingNameInALibraryThatForcesCheckOutReplacesTheFile()
+        public void PostOfAnExistingNameReplacesTheFileOnlyWithOverwriteInALibraryThatForcesCheckOut()
         {
             var query = RootWeb + "&listId=ee0802c6-aa0a-4792-9c42-90a99e986693&fileName=policy.txt";
             File.Delete(LibraryFile("Policies/policy.txt"));
             Post("POST", query, "first");
 
-            var reply = Post("POST", query, "second");
+            Assert.Contains("already exists", Post("POST", query, "second"));
+            var reply = Post("POST", query + "&overwrite=true", "second");
 
             Assert.Contains("\"result\":\"ok\"", reply);
             Assert.Equal("second", File.ReadAllText(LibraryFile("Policies/policy.txt")));

@@ -197,7 +197,7 @@ public class SimpleJSON
                     .Replace("\t", @"\t")
                     .Replace("\r", @"\r")
                     .Replace("\n", @"\n")
-                    .Replace("'", @"\'")
+                    .Replace("'", @"\u0027")
             )
             .Append("\"");
     }

@@ -209,7 +209,7 @@ public class SimpleJSON
     }
 
     /// <summary>
-    /// Escapes backslash first so later escapes are not doubled; a single quote is escaped as \'.
+    /// Escapes backslash first so later escapes are not doubled; a single quote is escaped as \u0027.
     /// </summary>
     static void AppendNameOrValue(StringBuilder buffer, object p)
     {
@@ -221,7 +221,7 @@ public class SimpleJSON
                                     .Replace("\t", "\\t")
                                     .Replace("\r", "\\r")
                                     .Replace("\n", "\\n")
-                                    .Replace("'", "\\'"))
+                                    .Replace("'", "\\u0027"))
             .Append("\"");
     }
 }

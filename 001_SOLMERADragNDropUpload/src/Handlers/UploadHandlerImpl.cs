@@ -54,7 +54,7 @@ namespace SOLMERA.DragNDropUpload.Handlers
 
                     if (!docLib.SaveFile(fileName, request.InputStream, overwrite))
                     {
-                        docLib.SaveFile(fileName, request.InputStream, true);
+                        throw new InvalidOperationException("A file with the same name already exists.");
                     }
                 }
 

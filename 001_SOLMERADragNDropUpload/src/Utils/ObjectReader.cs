@@ -21,11 +21,14 @@ namespace SOLMERA.DragNDropUpload.Utils
 
         private void IntializeFields()
         {
-            if (fields.Count == 0)
+            lock (fields)
             {
-                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
+                if (fields.Count == 0)
                 {
-                    fields.Add(field.Name, field);
+                    foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
+                    {
+                        fields.Add(field.Name, field);
+                    }
                 }
             }
         }

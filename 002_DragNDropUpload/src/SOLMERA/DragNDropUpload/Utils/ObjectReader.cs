@@ -23,15 +23,16 @@ namespace SOLMERA.DragNDropUpload.Utils
 
         private void IntializeFields()
         {
-            // The cache is filled once per T; without a lock, two first readers at the same time
-            // can both add and throw on duplicate names.
-            if (fields.Count == 0)
+            lock (fields)
             {
-                var fiArr = type.GetFields(BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
-
-                foreach (var fi in fiArr)
+                if (fields.Count == 0)
                 {
-                    fields.Add(fi.Name, fi);
+                    var fiArr = type.GetFields(BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
+
+                    foreach (var fi in fiArr)
+                    {
+                        fields.Add(fi.Name, fi);
+                    }
                 }
             }
         }
