@@ -41,7 +41,7 @@ namespace SOLMERA.DragNDropUpload.Utils
 
         public bool SaveFile(string fileName, Stream stream, bool overwrite)
         {
-            using (webGuard.AllowUsafeUpdates())
+            using (webGuard.AllowUnsafeUpdates())
             {
                 foreach (SPFile file in folder.Files)
                 {

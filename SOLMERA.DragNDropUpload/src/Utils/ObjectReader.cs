@@ -16,10 +16,10 @@ namespace SOLMERA.DragNDropUpload.Utils
         public ObjectReader(T obj)
         {
             data = obj;
-            IntializeFields();
+            InitializeFields();
         }
 
-        private void IntializeFields()
+        private void InitializeFields()
         {
             lock (fields)
             {

@@ -113,7 +113,7 @@ namespace SOLMERA.DragNDropUpload.Utils
             return new WebGuard(siteID, webID);
         }
 
-        public IDisposable AllowUsafeUpdates()
+        public IDisposable AllowUnsafeUpdates()
         {
             var oldSiteUnsafeUpdates = site.AllowUnsafeUpdates;
             var oldWebUnsafeUpdates = web.AllowUnsafeUpdates;

@@ -18,10 +18,10 @@ namespace SOLMERA.DragNDropUpload.Utils
         {
             this.data = obj;
 
-            this.IntializeFields();
+            this.InitializeFields();
         }
 
-        private void IntializeFields()
+        private void InitializeFields()
         {
             lock (fields)
             {
