@@ -49,7 +49,7 @@ namespace SOLMERA.DragNDropUpload.Extensibility
             return new UploadTargetData()
                    {
                        Title = webPart.Title,
-                       WPCellID = "MSOZoneCell_WebPart" + ((Microsoft.SharePoint.WebPartPages.WebPart) webPart).Qualifier,
+                       WPCellID = "MSOZoneCell_WebPart" + webPart.Qualifier,
                        SiteId = SPContext.Current.Site.ID,
                        WebID = (webPart.WebId == Guid.Empty) ? SPContext.Current.Web.ID : webPart.WebId,
                        ListID = new Guid(webPart.ListName),

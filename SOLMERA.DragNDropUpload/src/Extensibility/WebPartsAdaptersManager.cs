@@ -25,7 +25,7 @@ namespace SOLMERA.DragNDropUpload.Extensibility
             // Order matters: the earliest registered adapter that accepts the part wins; null is
             // returned when none does.
             var targetAdapter = adaptersArray.FirstOrDefault(a => a.IsWebPartSupported(webPart));
-            var tdata = (UploadTargetData)null;
+            UploadTargetData tdata = null;
 
             if (targetAdapter != null)
             {

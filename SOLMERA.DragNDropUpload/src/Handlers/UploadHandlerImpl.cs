@@ -69,7 +69,7 @@ namespace SOLMERA.DragNDropUpload.Handlers
                 SendReply(context, new SimpleJSON()
                                        .Set("result", "error")
                                        .Set("message", ex.Message)
-                                       .Set("callStack", ex.StackTrace.ToString())
+                                       .Set("callStack", ex.StackTrace)
                     );
             }
         }

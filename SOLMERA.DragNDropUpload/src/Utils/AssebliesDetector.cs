@@ -16,7 +16,7 @@ namespace SOLMERA.DragNDropUpload.Utils
             //cycle through all currently loaded assemblies
             foreach (Assembly currentassembly in AppDomain.CurrentDomain.GetAssemblies())
             {
-                if (currentassembly.FullName.ToString().Equals(assemblyName, StringComparison.InvariantCultureIgnoreCase))
+                if (currentassembly.FullName.Equals(assemblyName, StringComparison.InvariantCultureIgnoreCase))
                 {
                     Found = true;
                 }
@@ -36,7 +36,7 @@ namespace SOLMERA.DragNDropUpload.Utils
             //cycle through all currently loaded assemblies
             foreach (Assembly currentassembly in AppDomain.CurrentDomain.GetAssemblies())
             {
-                if (currentassembly.FullName.ToString().ToLowerInvariant().Contains(assemblyNamePart))
+                if (currentassembly.FullName.ToLowerInvariant().Contains(assemblyNamePart))
                 {
                     Found = true;
                 }
