@@ -75,11 +75,6 @@ namespace Microsoft.SharePoint
         public SPListCollection Lists { get; private set; }
         public bool AllowUnsafeUpdates { get; set; }
 
-        public SPUser CurrentUser
-        {
-            get { return new SPUser(); }
-        }
-
         /// <summary>
         /// Takes a web-relative or a server-relative folder address; throws when the web has no such folder.
         /// </summary>
@@ -114,10 +109,6 @@ namespace Microsoft.SharePoint
         public void Dispose()
         {
         }
-    }
-
-    public class SPUser
-    {
     }
 
     public enum SPBaseType

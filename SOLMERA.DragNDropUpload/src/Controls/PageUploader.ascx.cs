@@ -99,12 +99,10 @@ namespace SOLMERA.DragNDropUpload.Controls
             get
             {
                 var webApp = SPContext.Current.Site.WebApplication;
-                var list = new SimpleJSON()
-                               .Set("MaxFileSize", webApp.MaximumFileSize)
-                               .Set("BlockedFileTypes",
-                                    SimpleJSON.Create(webApp.BlockedFileExtensions.ToArray()));
-
-                return list;
+                return new SimpleJSON()
+                           .Set("MaxFileSize", webApp.MaximumFileSize)
+                           .Set("BlockedFileTypes",
+                                SimpleJSON.Create(webApp.BlockedFileExtensions.ToArray()));
 
             }
         }

@@ -37,8 +37,6 @@ namespace SOLMERA.DragNDropUpload.Utils
 
         public static List<UploadTargetData> GetUploadTargets(Page page)
         {
-            var user = SPContext.Current.Web.CurrentUser;
-
             var manager = System.Web.UI.WebControls.WebParts.WebPartManager.GetCurrentWebPartManager(page);
 
             if (manager == null)
