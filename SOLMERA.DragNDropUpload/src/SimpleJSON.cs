@@ -144,7 +144,7 @@ public class SimpleJSON
         }
 
         var isFirst = true;
-        foreach (var x in simpleJSON.values)
+        foreach (var item in simpleJSON.values)
         {
             if (isFirst)
             {
@@ -157,21 +157,21 @@ public class SimpleJSON
 
             if (!simpleJSON.IsArray)
             {
-                AppendNameOrValue(buffer, x.Key);
+                AppendNameOrValue(buffer, item.Key);
                 buffer.Append(":");
             }
 
-            if (x.Value == null)
+            if (item.Value == null)
             {
                 buffer.Append("null ");
             }
-            else if (x.Value is SimpleJSON)
+            else if (item.Value is SimpleJSON)
             {
-                WriteJSON(x.Value as SimpleJSON, buffer);
+                WriteJSON(item.Value as SimpleJSON, buffer);
             }
             else
             {
-                AppendNameOrValue(buffer, x.Value);
+                AppendNameOrValue(buffer, item.Value);
             }
         }
 

@@ -63,13 +63,13 @@ namespace SOLMERA.DragNDropUpload.Extensibility
         {
             lock (sync)
             {
-                foreach (var na in newAdapters)
+                foreach (var newAdapter in newAdapters)
                 {
                     // Duplicates are judged by the adapter's Equals, reference equality by
                     // default.
-                    if (!adapters.Contains(na))
+                    if (!adapters.Contains(newAdapter))
                     {
-                        adapters.Add(na);
+                        adapters.Add(newAdapter);
                     }
                 }
             }
@@ -79,7 +79,7 @@ namespace SOLMERA.DragNDropUpload.Extensibility
         {
             lock (sync)
             {
-                foreach (var aqac in assemblyQualifiedAdapterClasses)
+                foreach (var adapterClass in assemblyQualifiedAdapterClasses)
                 {
                     var alreadyAdded = false;
 
@@ -88,7 +88,7 @@ namespace SOLMERA.DragNDropUpload.Extensibility
                         var typeAQ = adapter.GetType().AssemblyQualifiedName;
                         // A class already registered, matched by its assembly-qualified name
                         // ignoring case, is not created twice.
-                        if (typeAQ.Equals(aqac, StringComparison.InvariantCultureIgnoreCase))
+                        if (typeAQ.Equals(adapterClass, StringComparison.InvariantCultureIgnoreCase))
                         {
                             alreadyAdded = true;
                             break;
@@ -100,7 +100,7 @@ namespace SOLMERA.DragNDropUpload.Extensibility
 
                     try
                     {
-                        var adapterType = Type.GetType(aqac);
+                        var adapterType = Type.GetType(adapterClass);
                         var adapterInstance = Activator.CreateInstance(adapterType) as IWebPartAdapter;
 
                         // Types that do not implement IWebPartAdapter are skipped without a
